@@ -40,8 +40,8 @@ public static class Host
             time = new SerializedDateTime { day = int.Parse(part[1]), month = Enum.Parse<Month>(part[2]), year = int.Parse(part[3]) },
             cardText = part[4],
             cardAnswerText = part[5]
-        }).ToList();
-        Engine.Scenes[0] = () => Build(cards.ToArray());
+        }).ToArray();
+        Engine.Scenes[0] = () => Build(cards);
         Input.mousePosition = ToScreen(Vector3.zero);
         SceneManager.LoadScene(0);
     }
