@@ -153,8 +153,6 @@ public static class Host
             case "wait":
                 seconds += float.Parse(words[1]);
                 break;
-            default:
-                return "Commands: roll, pick TYPE, grab, move X Y, release, again, wait S";
         }
         for (var frame = 0; frame < seconds * 60; frame++)
             Engine.RunFrame(1f / 60);

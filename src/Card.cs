@@ -16,7 +16,7 @@ public class SerializedDateTime
     public int day;
     public Month month;
     public int year = 2010;
-    public DateTime Date => DateTime.Parse($"{day}.{month}.{year}");
+    public DateTime Date => DateTime.Parse($"{day}.{month}.{year}", System.Globalization.CultureInfo.InvariantCulture);
 
     public override string ToString()
     {

@@ -116,7 +116,7 @@ public class GameController : MonoBehaviour
         _wrongGuess = card;
         loseScreen.SetActive(true);
 
-        int score = _cards.Count - 2;
+        int score = _cards.Count - (card ? 2 : 1);
 
         int highScore = PlayerPrefs.GetInt("HighScore", 0);
         if (score > highScore)
@@ -148,6 +148,8 @@ public class GameController : MonoBehaviour
     {
         if (cardType == CardType.Random)
             return;
+        if (cardType == CardType.None)
+            OnCardFlipped_Incorrect(null); // every card is placed: the game is over
 
         SpawnRandomCard(cardType);
     }

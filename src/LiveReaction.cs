@@ -24,6 +24,8 @@ public class LiveReaction : MonoBehaviour
 	{
 		if (reaction == Reaction.Sunbeam)
 			_timer = 1.5f;
+		else
+			_timer = -1f;
 		image.sprite = reaction switch
 		{
 			Reaction.Su => su,

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Game;
@@ -75,6 +76,7 @@ public class GameTests : IDisposable
     [Fact]
     public void DatesOrderByDayMonthAndYear()
     {
+        CultureInfo.CurrentCulture = new CultureInfo("id-ID");
         DateTime Date(int day, Month month, int year) => new SerializedDateTime { day = day, month = month, year = year }.Date;
         Assert.True(Date(2, Month.March, 2011) < Date(3, Month.March, 2011));
         Assert.True(Date(2, Month.March, 2011) < Date(1, Month.April, 2011));
@@ -158,6 +160,8 @@ public class GameTests : IDisposable
         Assert.NotNull(Find("Dice"));
         Host.Do("wait 1");
         Assert.Null(Reaction());
+        Host.Do("roll");
+        Assert.Equal("Score: 1", Text("Score"));
     }
 
     [Fact]
