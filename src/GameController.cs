@@ -246,10 +246,9 @@ public class GameController : MonoBehaviour
         float start = (spacing) * (cardRoot.childCount - 1) * 0.5f;
         for (int i = 0; i < cardRoot.childCount; i++)
         {
-            Transform trans = cardRoot.GetChild(i);
-            Transform cardTransform = trans.transform;
+            Transform cardTransform = cardRoot.GetChild(i);
             float xOffset = -start + (i * spacing);
-            int yOffset = 150 + ((trans == _selectedCard?.transform || trans == _wrongGuess?.transform) ? 25 : 0);
+            int yOffset = 150 + ((cardTransform == _selectedCard?.transform || cardTransform == _wrongGuess?.transform) ? 25 : 0);
             cardTransform.localPosition = new Vector3(xOffset, yOffset, 0);
         }
         
