@@ -272,7 +272,7 @@ public class GameController : MonoBehaviour
             RaycastHit2D hit = Physics2D.Raycast(_camera.ScreenToWorldPoint(Input.mousePosition), Vector2.zero);
             if (hit.transform && hit.transform.CompareTag("hoverTarget"))
             {
-                _selectedCard.transform.SetParent(cardRoot.transform);
+                _selectedCard.transform.SetParent(cardRoot);
                 for (int i = 0; i < _cards.Count; i++)
                 {
                     if(!IsRightOf(pointerTransform.position, _cards[i]))
@@ -303,7 +303,7 @@ public class GameController : MonoBehaviour
             return;
         if (_camera.ScreenToWorldPoint(new Vector3(50, 0, 0)).x < _cards[0].transform.position.x - 2f)
             return;
-        cardRoot.transform.position += Vector3.right * (rate * _panRateMultiplier * Time.deltaTime);
+        cardRoot.position += Vector3.right * (rate * _panRateMultiplier * Time.deltaTime);
         _panRateMultiplier += Time.deltaTime * 3f;
     }
 
@@ -313,7 +313,7 @@ public class GameController : MonoBehaviour
             return;
         if (_camera.ScreenToWorldPoint(new Vector3(Screen.width - 50, 0, 0)).x > _cards[^1].transform.position.x + 2f)
             return;
-        cardRoot.transform.position -= Vector3.right * (rate * _panRateMultiplier * Time.deltaTime);
+        cardRoot.position -= Vector3.right * (rate * _panRateMultiplier * Time.deltaTime);
         _panRateMultiplier += Time.deltaTime * 3f;
     }
 
@@ -333,7 +333,7 @@ public class GameController : MonoBehaviour
     {
         if (!_selectedCard)
             return;
-        if (_selectedCard.transform.parent == cardRoot.transform)
+        if (_selectedCard.transform.parent == cardRoot)
         {
             var newCardIndex = _selectedCard.transform.GetSiblingIndex();
             _cards.Insert(newCardIndex, _selectedCard);
